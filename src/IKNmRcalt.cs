@@ -10,8 +10,7 @@ namespace KNmRcaltBD {
         void Set_Appserver(string valueA, string valueB);        
      
         /// <summary>
-        /// Returns 1 on failure, as InicializaServer checks; 0 is also returned when the transport
-        /// failed.
+        /// Returns 1 on failure, a transport failure included, as InicializaServer checks.
         /// </summary>
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);

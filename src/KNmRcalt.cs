@@ -32,8 +32,8 @@ namespace KNmRcaltBD {
         private void InicializaServer() {
             Set_Appserver(g_valueA, g_valueB);
             // The stored login payload from the last ProgramLogin call is replayed, so a reconnect
-            // before any login sends null. A return of 1 is treated as failure; ProgramLogin's own
-            // swallowed communication errors return 0 and so pass here silently.
+            // before any login sends null. A return of 1, also given for a communication error, is
+            // treated as failure.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -187,7 +187,7 @@ namespace KNmRcaltBD {
         #region IKNmRcWCF Members
         /// <summary>
         /// Stores the input before the call, so InicializaServer can replay it later. A dropped
-        /// connection or timeout returns 0 with the error text instead of throwing, and sets
+        /// connection or timeout returns 1 with the error text instead of throwing, and sets
         /// p_data_out to the integer 0 rather than an array.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError) {
@@ -206,11 +206,11 @@ namespace KNmRcaltBD {
             } catch (CommunicationException e) {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             } catch (TimeoutException e) {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             } catch (Exception e) {
                 throw new COMException(e.Message);
             }
