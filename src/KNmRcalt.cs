@@ -10,8 +10,8 @@ namespace KNmRcaltBD {
     [ClassInterface(ClassInterfaceType.AutoDual)]
     public class KNmRcalt : IKNmRcalt, Midas.IAppServer, IDisposable {
         /// <summary>
-        /// Replaced on every Set_Appserver and reconnect. The old channel is dropped without Close
-        /// or Abort, so only the latest one is released by Dispose.
+        /// Replaced on every Set_Appserver and reconnect, after the old channel is aborted; Dispose
+        /// releases the latest one.
         /// </summary>
         KNmRcaltBD.ServiceReference.IKNmRcaltWCF com; 
         /// <summary>
@@ -41,8 +41,9 @@ namespace KNmRcaltBD {
         #region Midas.IAppServer Members
 
         /// <summary>
-        /// Retries once after a communication error or timeout. An exception from InicializaServer
-        /// or from the second call escapes as a raw .NET exception, not wrapped in a COMException.
+        /// Retries once after a communication error. A timeout is reported and not retried, since
+        /// the server may already have applied the delta. An exception from InicializaServer or
+        /// from the second call escapes as a raw .NET exception, not wrapped in a COMException.
         /// FaultException is caught before CommunicationException because it derives from it.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) {
@@ -57,10 +58,8 @@ namespace KNmRcaltBD {
                 InicializaServer();
                 Object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (result == null ? DBNull.Value : result);
-            } catch (TimeoutException) {
-                InicializaServer();
-                Object result =  com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (result == null ? DBNull.Value : result);
+            } catch (TimeoutException e) {
+                throw new COMException(e.GetType().FullName + Message);
             } catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);
             }
@@ -68,8 +67,8 @@ namespace KNmRcaltBD {
 
         /// <summary>
         /// The contract wants object[] Params. DBNull becomes an empty string, and a scalar is
-        /// wrapped in a one-element array. After any successful call, Params is reset to an empty
-        /// string, so values the service returns through the array never reach the caller.
+        /// wrapped in a one-element array. After a successful call, Params holds the array as the
+        /// service returned it.
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData) {
             CommandText = (CommandText == null ? "" : CommandText);
@@ -79,19 +78,19 @@ namespace KNmRcaltBD {
             object[] param = (Params is object[] && !(Params is DBNull)) ? (object[])Params : new object[] { Params };
             try {
                 Object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
-                Params = "";
+                Params = param;
                 return result;
             } catch (FaultException e) {
                 throw new COMException(e.Message);
             } catch (CommunicationException) {
                 InicializaServer();
                 Object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
-                Params = "";
+                Params = param;
                 return result;
             } catch (TimeoutException) {
                 InicializaServer();
                 Object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
-                Params = "";
+                Params = param;
                 return result;
             } catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);
@@ -328,9 +327,8 @@ namespace KNmRcaltBD {
         }
 
         /// <summary>
-        /// Retries once after a communication error or timeout, after logging in again. The SQL
-        /// call is sent a second time, so a statement that had already run on the server may run
-        /// twice.
+        /// Retries once after a communication error, after logging in again. A timeout is
+        /// reported and not retried, since the statement may already have run on the server.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -349,13 +347,8 @@ namespace KNmRcaltBD {
                 int respuesta = com.EjecutarSQL(param, out p_arrOutput, out pStError);
                 pDataOUT = p_arrOutput;
                 return respuesta;
-            } catch (TimeoutException) {
-                InicializaServer();
-                object[] param = (object[])pDataIN;
-                object[] p_arrOutput;
-                int respuesta = com.EjecutarSQL(param, out p_arrOutput, out pStError);
-                pDataOUT = p_arrOutput;
-                return respuesta;
+            } catch (TimeoutException e) {
+                throw new COMException(e.GetType().FullName + "  " + Message);
             } catch (Exception e) {
                 throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
@@ -370,6 +363,7 @@ namespace KNmRcaltBD {
         public void Set_Appserver(string valueA, string valueB) {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KNmRcaltBD.ServiceReference.IKNmRcaltWCF>(valueA, valueB).Channel;
         }
 

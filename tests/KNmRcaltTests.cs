@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using KNmRcaltBD;
 using Xunit;
 
@@ -106,6 +107,20 @@ public class KNmRcaltTests : IClassFixture<StandIn> {
         standIn.Restart();
         object owner = null, parameters = "";
         Assert.Empty((object[])server.AS_GetRecords("clientes", -1, out _, 0, "", ref parameters, ref owner));
+    }
+
+    [Fact]
+    public async Task WritesThatTimeOutAreReportedAndNotSentAgain() {
+        KNmRcalt sql = LoggedIn(), updates = LoggedIn();
+        standIn.Signal("STOP");
+        try {
+            Task<int> running = Task.Run(() => sql.EjecutarSQL(new object[] { "UPDATE" }, out _, out _));
+            Task<object> applying = Task.Run(() => { object owner = null; return updates.AS_ApplyUpdates("clientes", new object[] { 1 }, 0, out _, ref owner); });
+            Assert.Contains("El tiempo de inactividad ha sido superado", (await Assert.ThrowsAsync<COMException>(() => running)).Message);
+            Assert.Contains("El tiempo de inactividad ha sido superado", (await Assert.ThrowsAsync<COMException>(() => applying)).Message);
+        } finally {
+            standIn.Signal("CONT");
+        }
     }
 
     [Fact]

@@ -39,6 +39,13 @@ public sealed class StandIn : IDisposable {
         Start();
     }
 
+    /// <summary>
+    /// Sends the server a signal, such as STOP or CONT: a stopped server leaves each call to time out.
+    /// </summary>
+    public void Signal(string signal) {
+        Process.Start("kill", "-" + signal + " " + server.Id).WaitForExit();
+    }
+
     public void Dispose() {
         server.Kill();
         server.WaitForExit();
