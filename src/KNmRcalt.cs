@@ -244,8 +244,7 @@ namespace KNmRcaltBD {
 
        public DateTime BuscarFechaServidor() {
             try {
-                DateTime fecha = com.BuscarFechaServidor();
-                return fecha;
+                return com.BuscarFechaServidor();
             } catch (FaultException e) {
                 throw new COMException(e.Message);
             } catch (CommunicationException e) {
@@ -295,8 +294,7 @@ namespace KNmRcaltBD {
         public int GenerarRMT(object pDataIN) {
             try {
                 object[] param = (object[])pDataIN;
-                int respuesta = com.GenerarRMT(param);
-                return respuesta;
+                return com.GenerarRMT(param);
             } catch (FaultException e) {
                 throw new COMException(e.Message);
             } catch (CommunicationException e) {
