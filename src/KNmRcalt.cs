@@ -73,9 +73,7 @@ namespace KNmRcaltBD {
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData) {
             CommandText = (CommandText == null ? "" : CommandText);
             Params = (Params is DBNull ? "" : Params);
-            // The DBNull test can never be true here, since DBNull was already replaced by an
-            // empty string.
-            object[] param = (Params is object[] && !(Params is DBNull)) ? (object[])Params : new object[] { Params };
+            object[] param = (Params is object[]) ? (object[])Params : new object[] { Params };
             try {
                 Object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
                 Params = param;
