@@ -181,7 +181,7 @@ namespace KNmRcaltBD {
 
         #endregion
 
-        #region IKNmRcWCF Members
+        #region IKNmRcalt Members
         /// <summary>
         /// Stores the input before the call, so InicializaServer can replay it later. A dropped
         /// connection or timeout returns 1 with the error text instead of throwing, and sets
@@ -371,7 +371,7 @@ namespace KNmRcaltBD {
         public void  Dispose() {
             if (com != null) {
                 // A faulted channel throws on Close, so it is aborted instead.
-                if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted) {
+                if (((IClientChannel)com).State == CommunicationState.Faulted) {
                     ((IClientChannel)com).Abort();
                 }
                 else {
