@@ -119,7 +119,9 @@ public class KNmRcaltTests : IClassFixture<StandIn> {
             Assert.Contains("El tiempo de inactividad ha sido superado", (await Assert.ThrowsAsync<COMException>(() => running)).Message);
             Assert.Contains("El tiempo de inactividad ha sido superado", (await Assert.ThrowsAsync<COMException>(() => applying)).Message);
         } finally {
-            standIn.Signal("CONT");
+            // A Mono host that was stopped and continued can leave a new session unanswered for a
+            // minute, so the tests after this one get a new host.
+            standIn.Restart();
         }
     }
 

@@ -40,7 +40,7 @@ public sealed class StandIn : IDisposable {
     }
 
     /// <summary>
-    /// Sends the server a signal, such as STOP or CONT: a stopped server leaves each call to time out.
+    /// Sends the server a signal, such as STOP: a stopped server leaves each call to time out.
     /// </summary>
     public void Signal(string signal) {
         Process.Start("kill", "-" + signal + " " + server.Id).WaitForExit();
